@@ -1,0 +1,12 @@
+namespace ElleLix.Visualization.Layout.ViewModel
+{
+   using ElleLix.Visualization.Common;
+
+   /// <summary>
+   /// Pane controller whose pane holds exactly one content item.
+   /// </summary>
+   public interface ISingleContentPaneController : IContentPaneController
+   {
+      IContentPaneContent Content { get; }
+   }
+}
