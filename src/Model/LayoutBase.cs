@@ -157,6 +157,14 @@ namespace ElleLix.Visualization.Layout.Model
         internal abstract int GetEffectiveMin(LayoutOrientation orientation, bool ignorePaneMins);
 
         /// <summary>
+        /// Gets the minimum size for a given orientation, with the panes' own minimums.
+        /// </summary>
+        internal int GetEffectiveMin(LayoutOrientation orientation)
+        {
+            return this.GetEffectiveMin(orientation, false);
+        }
+
+        /// <summary>
         /// Returns a value indicating whether or not the element has a specific ancestor type.
         /// </summary>
         internal bool HasAncestor<T>() where T : PaneBase

@@ -243,7 +243,7 @@ namespace ElleLix.Visualization.Layout.Model
             var paneMin = parentPane.MinSize;
             // Extending right or below puts the target after existing children of the new side
             // panes; left or above puts it in front.
-            var newTargetResizeMode = (direction == PaneSplitDirection.Right || direction == PaneSplitDirection.Below) ? PaneResizeMode.Next : PaneResizeMode.Previous;
+            var newTargetResizeMode = (direction == PaneSplitDirection.Right || direction == PaneSplitDirection.Below) ? PaneResizeMode.AdjustNext : PaneResizeMode.AdjustPrevious;
 
             // Get the divider closest to the target since we're migrating both the target and this.
             var divider = parentPane.GetDivider(target, pane);
@@ -337,7 +337,7 @@ namespace ElleLix.Visualization.Layout.Model
             if (precedingPane != null)
             {
                 // Insert the divider closest the target to the side we're filling
-                if (newTargetResizeMode == PaneResizeMode.Previous)
+                if (newTargetResizeMode == PaneResizeMode.AdjustPrevious)
                 {
                     // Each side receives its own clone of the divider, because the original
                     // divider has been removed from the grandparent.
@@ -358,7 +358,7 @@ namespace ElleLix.Visualization.Layout.Model
             if (followingPane != null)
             {
                 // Insert the divider closest the target to the side we're filling
-                if (newTargetResizeMode == PaneResizeMode.Previous)
+                if (newTargetResizeMode == PaneResizeMode.AdjustPrevious)
                 {
                     followingPane.Children.Insert(0, (Divider)divider.Clone());
                     followingPane.Children.Insert(0, newTarget);
@@ -533,7 +533,7 @@ namespace ElleLix.Visualization.Layout.Model
             // The allowed range grows with SizeScaling. For example, at 1.5 the valid sizes are
             // 1.5 to 15000.
             ThrowHelper.ThrowIfArgumentOutOfRange(newSize < MinPaneSize * this.SizeScaling || newSize > MaxPaneSize * this.SizeScaling, "size");
-            ThrowHelper.ThrowIfArgumentOutOfRange(mode < PaneResizeMode.Next || mode > PaneResizeMode.Fill, "mode");
+            ThrowHelper.ThrowIfArgumentOutOfRange(mode < PaneResizeMode.AdjustNext || mode > PaneResizeMode.BestPane, "mode");
 
             if (this.IsTopLevel || this.Parent.Children.Count == 1)
             {

@@ -33,7 +33,7 @@ namespace ElleLix.Visualization.Layout.View
 				{
 					uiToModelIndex[ uiIndex ] = index;
 				
-					if ( pane.Orientation == Orientation.Vertical )
+					if ( pane.Orientation == LayoutOrientation.Rows )
 					{
 						RowDefinitions.Add( new RowDefinition() );
 						SetRow( child, uiIndex++ );
@@ -56,7 +56,7 @@ namespace ElleLix.Visualization.Layout.View
 
 				if ( pane.Children[ index ] is PaneBase )
 				{
-					if ( pane.Orientation == Orientation.Vertical )
+					if ( pane.Orientation == LayoutOrientation.Rows )
 					{
 						RowDefinitions[ uiIndex ].Style = this.CreatePaneStyle( pane, index, uiIndex, typeof( RowDefinition ), RowDefinition.HeightProperty,
 						                                                   RowDefinition.MaxHeightProperty, RowDefinition.MinHeightProperty );
@@ -81,7 +81,7 @@ namespace ElleLix.Visualization.Layout.View
 				
 				if ( pane.Children[ index ] is Divider )
 				{	
-					if ( pane.Orientation == Orientation.Vertical )
+					if ( pane.Orientation == LayoutOrientation.Rows )
 					{
 						RowDefinitions[ uiIndex ].Style = this.CreateDividerStyle( pane, index, uiIndex, typeof( RowDefinition ), RowDefinition.HeightProperty );
 					}

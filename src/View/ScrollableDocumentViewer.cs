@@ -417,7 +417,7 @@ namespace ElleLix.Visualization.Layout.View
             {
                 if (ZoomControlOptions.HasFlag(ZoomControlOptions.DoubleClickToZoom100))
                 {
-                    Viewport.ZoomTo(1);
+                    Viewport.ZoomTo(1, null);
                 }
 
                 return;

@@ -1,7 +1,5 @@
 namespace ElleLix.Visualization.Layout.ViewModel
 {
-   using ElleLix.Visualization.Common;
-
    /// <summary>
    /// Pane controller whose pane holds exactly one content item.
    /// </summary>

@@ -17,15 +17,15 @@ namespace ElleLix.Visualization.Layout.ViewModel
             {
                 case ResponsiveLayoutPane responsiveLayoutPane:
                     return new ResponsiveContentPaneView(responsiveLayoutPane)
-                    { Padding = responsiveLayoutPane.Padding.PaddingFromString() };
+                    { Padding = responsiveLayoutPane.Padding };
                 case ResponsiveLayoutRow responsiveLayoutRow:
                     return new ResponsiveLayoutPaneView(responsiveLayoutRow);
                 case ContentPane contentPane:
                     return new ContentPaneView(contentPane)
-                    { Padding = contentPane.Padding.PaddingFromString() };
+                    { Padding = contentPane.Padding };
                 case MultiContentPane multiContentPane:
                     return new MultiContentPaneView(multiContentPane)
-                    { Padding = multiContentPane.Padding.PaddingFromString() };
+                    { Padding = multiContentPane.Padding };
                 case Divider divider:
                     return new DividerView(divider);
                 case LayoutPane layoutPane:

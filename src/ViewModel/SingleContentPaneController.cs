@@ -104,7 +104,7 @@ namespace ElleLix.Visualization.Layout.ViewModel
       { get { return Content != null ? Content.DisplayName : string.Empty; } }
 
       public bool SupportsPanZoom
-      { get { return (Pane.InteractionMode != PaneInteractionMode.Disabled) && (Content != null) && (Content.PanZoom != null) && Content.PanZoom.IsPanZoomAvailable; } }
+      { get { return (Pane.InteractionMode != PaneInteractionMode.None) && (Content != null) && (Content.PanZoom != null) && Content.PanZoom.IsPanZoomAvailable; } }
 
       public IScrollableViewport Viewport
       {
