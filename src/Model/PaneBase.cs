@@ -525,8 +525,8 @@ namespace ElleLix.Visualization.Layout.Model
         /// </param>
         /// <remarks>
         /// One of two things happens when you call this:
-        /// 1) <paramref name="mode"/> == Previous or Next: Grows/shrinks this pane by <paramref name="newSize"/> - <see cref="Size"/>, stealing from its previous/next neighbor.
-        /// 2) <paramref name="mode"/> == Fill: Grows/shrinks this pane by <paramref name="newSize"/> - <see cref="Size"/> and decreases the size of all other non-pinned neighbors to fill the extra space.
+        /// 1) <paramref name="mode"/> == AdjustPrevious or AdjustNext: Grows/shrinks this pane by <paramref name="newSize"/> - <see cref="Size"/>, stealing from its previous/next neighbor.
+        /// 2) <paramref name="mode"/> == BestPane: Grows/shrinks this pane by <paramref name="newSize"/> - <see cref="Size"/> and decreases the size of all other non-pinned neighbors to fill the extra space.
         /// </remarks>
         public void AdjustSize(int newSize, PaneResizeMode mode)
         {
