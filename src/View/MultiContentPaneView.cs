@@ -99,6 +99,13 @@ namespace ElleLix.Visualization.Layout.View
 			this.HasContent = this.Items.Count != 0;
 		}
 
+		protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
+		{
+			base.PrepareContainerForItemOverride(element, item);
+			// The header keeps the item; the tab shows the item's view.
+			((TabItem)element).Content = ((MultiContentItem)item).CreateView();
+		}
+
 		protected override void OnSelectionChanged(SelectionChangedEventArgs e)
 		{
 			base.OnSelectionChanged(e);
