@@ -13,7 +13,6 @@ namespace ElleLix.Visualization.Layout.Model
     public class ResponsiveLayoutRow : LayoutPane
     {
         private const int NoChildIndex = -1;
-        private int height;
         private string name = string.Empty;
 
         /// <summary>
@@ -33,12 +32,12 @@ namespace ElleLix.Visualization.Layout.Model
         {
             get
             {
-                return this.height;
+                return this.Size;
             }
 
             set
             {
-                this.height = value;
+                this.Size = value;
                 this.RaisePropertyChanged("Height");
             }
         }

@@ -16,7 +16,7 @@ namespace ElleLix.Visualization.Layout.ViewModel
     /// <summary> Implements the viewport as per the <see cref="IScrollableViewport"/> interface. </summary>
     [Export(typeof(IScrollableViewport))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    internal sealed class ScrollableViewport : NotificationObject, IScrollableViewportInternal, IPartImportsSatisfiedNotification
+    internal sealed class ScrollableViewport : NotificationObject, IScrollableViewportInternal, IZoomControl, IPartImportsSatisfiedNotification
     {
         #region fields
 
