@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Xml.Linq;
 using System.Xml.Schema;
 using ElleLix.Visualization.Client.Common;
-using ElleLix.Visualization.Layout.Resources;
 using Xunit;
 
 namespace ElleLix.Visualization.Layout.Tests
@@ -41,12 +42,7 @@ namespace ElleLix.Visualization.Layout.Tests
 </Layout>";
 
         private static readonly Lazy<List<XmlSchemaSet>> Schemas = SchemaHelper.LoadSchema(
-            Strings.LayoutSchema_v1,
-            Strings.LayoutSchema_v2,
-            Strings.LayoutSchema_v3,
-            Strings.LayoutSchema_v4,
-            Strings.LayoutSchema_v5,
-            Strings.LayoutSchema_v6);
+            Enumerable.Range(1, 6).Select(LayoutSchema).ToArray());
 
         [Fact]
         public void Version6Document_AsLayoutSaveWritesIt_IsAccepted()
@@ -71,6 +67,19 @@ namespace ElleLix.Visualization.Layout.Tests
         public void InvalidDocument_GivesNull(string part, string replacement)
         {
             Assert.Null(Validate(Version6Document.Replace(part, replacement)));
+        }
+
+        /// <summary>
+        /// Reads Strings.LayoutSchema_vN, as Layout does. Strings is internal; it is read through
+        /// reflection because Mono cannot resolve the library's WPF assembly attributes, which an
+        /// InternalsVisibleTo check would read.
+        /// </summary>
+        private static string LayoutSchema(int version)
+        {
+            return (string)typeof(SchemaHelper).Assembly
+                .GetType("ElleLix.Visualization.Layout.Resources.Strings")
+                .GetProperty("LayoutSchema_v" + version, BindingFlags.NonPublic | BindingFlags.Static)
+                .GetValue(null);
         }
 
         private static XDocument Validate(string text)
