@@ -20,7 +20,6 @@ namespace ElleLix.Visualization.Layout.View
 			VerticalAlignment = VerticalAlignment.Stretch;
 			ResizeBehavior = GridResizeBehavior.PreviousAndNext;
 			IsEnabled = divider.IsInteractive;
-			Focusable = false;
 		}
 	}
 }

@@ -13,8 +13,11 @@ namespace ElleLix.Visualization.Client.Common
     {
         Valid,
         EmptyName,
-        InvalidName,
-        NameInUse
+
+        /// <summary>
+        /// The name is not an identifier, or another element has it.
+        /// </summary>
+        InvalidName
     }
 
     /// <summary>
@@ -71,12 +74,7 @@ namespace ElleLix.Visualization.Client.Common
                 return ValidateNameResult.EmptyName;
             }
 
-            if (!Identifier.IsMatch(name))
-            {
-                return ValidateNameResult.InvalidName;
-            }
-
-            return this.isFree(name) ? ValidateNameResult.Valid : ValidateNameResult.NameInUse;
+            return Identifier.IsMatch(name) && this.isFree(name) ? ValidateNameResult.Valid : ValidateNameResult.InvalidName;
         }
     }
 }
