@@ -41,15 +41,15 @@ namespace ElleLix.Visualization.Layout.Model
                 {
                     // Convert back to slide-in pane
                     this.Orientation = orientation;
-                    // Size follows the new orientation: the width for columns, the height for
-                    // rows.
-                    this.Size = this.Orientation == LayoutOrientation.Columns ? this.Width : this.Height;
+                    // Size is the extent across the new orientation: the height for columns, the
+                    // width for rows.
+                    this.Size = this.Orientation == LayoutOrientation.Columns ? this.Height : this.Width;
                     // Min and max are pinned to Size so the top-level pane keeps a fixed extent
                     // along its axis.
                     this.MaxSize = this.MinSize = this.Size;
-                    // The split pane takes the full extent across the new axis before the base
+                    // The split pane takes the full extent along the new axis before the base
                     // split divides it.
-                    splitPane.Size = this.Orientation == LayoutOrientation.Columns ? this.Height : this.Width;
+                    splitPane.Size = this.Orientation == LayoutOrientation.Columns ? this.Width : this.Height;
                     base.SplitChildPane(orientation, splitPane, newPane, insertBefore, divider);
                 }
                 else
