@@ -65,6 +65,7 @@ namespace ElleLix.Visualization.Layout.View
 			var viewer = new ScrollableDocumentViewer
 			{
 				ShowZoomControl = this.pane.ShowZoomControl,
+				ZoomControlOptions = ZoomControlOptions.PanMode | ZoomControlOptions.ZoomBox | ZoomControlOptions.ZoomSlider | ZoomControlOptions.ZoomLevel | ZoomControlOptions.Zoom100 | ZoomControlOptions.ZoomToFit | ZoomControlOptions.DoubleClickToZoom100,
 				HorizontalScrollBarVisibility = this.pane.HorizontalScrollBarVisibility,
 				VerticalScrollBarVisibility = this.pane.VerticalScrollBarVisibility
 			};
