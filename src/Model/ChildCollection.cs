@@ -59,10 +59,10 @@ namespace ElleLix.Visualization.Layout.Model
 
       protected virtual void OnSetItem(int index, TChild item)
       {
-         // The new item is given the parent before the old one is released; replacing an item with
-         // itself leaves its Parent null.
-         item.Parent = this.parent;
+         // The old item is released before the new one is given the parent, so replacing an item
+         // with itself keeps its Parent.
          Items[index].Parent = null;
+         item.Parent = this.parent;
       }
 
       protected sealed override void ClearItems()

@@ -223,10 +223,10 @@ namespace ElleLix.Visualization.Layout.Model
          {
             IList<string> parts = new List<string>();
 
-            // Walks out through host panes; a pane inside a tab also adds the tab's item name and
+            // Walks out through host panes until a pane has no layout or no host; a pane inside a tab also adds the tab's item name and
             // then continues from the multi-content pane, giving names like
             // "Outer.Multi.Item1.Inner".
-            for (ContentPaneBase pane = this; pane != null; pane = pane.Layout.HostPane)
+            for (ContentPaneBase pane = this; pane != null; pane = pane.Layout?.HostPane)
             {
                MultiContentItem item = pane.Parent as MultiContentItem;
 
@@ -271,13 +271,13 @@ namespace ElleLix.Visualization.Layout.Model
 
       public bool ContainsContentType(string contentType, bool isTrueForNullorEmpty = false)
       {
-         if (string.IsNullOrWhiteSpace(contentType) && isTrueForNullorEmpty == true)
+         // An empty request is contained only when isTrueForNullorEmpty is true.
+         if (string.IsNullOrWhiteSpace(contentType))
          {
-            return true;
+            return isTrueForNullorEmpty;
          }
 
-         // An empty request counts as contained even when isTrueForNullorEmpty is false.
-         if (string.IsNullOrWhiteSpace(contentType) || contentType == ContentTypeAny && !String.IsNullOrWhiteSpace(ContentTypes))
+         if (contentType == ContentTypeAny && !String.IsNullOrWhiteSpace(ContentTypes))
          {
             return true;
          }
@@ -424,6 +424,10 @@ namespace ElleLix.Visualization.Layout.Model
             Padding = padding == null ? new Thickness(0) : (Thickness)padding;
          }
          catch (NotSupportedException)
+         {
+            Padding = new Thickness(0);
+         }
+         catch (FormatException)
          {
             Padding = new Thickness(0);
          }

@@ -48,10 +48,10 @@ namespace ElleLix.Visualization.Layout.Model
                 ThrowHelper.ThrowIfArgumentOutOfRange(value < MinThickness || value > MaxThickness, "value");
                 int deltaThickness = value - thickness;
                 
-                // if we are attached to a parent, we need to update the parent's model to compensate for 
-                // the change in the divider size.  we do this by making a compensating change in the best
-                // pane to compensate.
-                if (Parent != null)
+                // if we are attached to a parent and visible, we need to update the parent's model to
+                // compensate for the change in the divider size.  we do this by making a compensating change
+                // in the best pane to compensate.
+                if (Parent != null && IsVisible)
                 {
                     PaneBase paneToCompensate = GetPaneForCompensatingThicknessChange();
                     deltaThickness = GetSizePaneCanCompensateFor(paneToCompensate, deltaThickness);

@@ -916,13 +916,13 @@ namespace ElleLix.Visualization.Layout.Model
             // responsive.
             this.IsResponsive = element.Attribute("IsResponsive") != null && (bool)element.Attribute("IsResponsive");
 
-            // A stored name that is not found leaves DefaultPane null only through FindPane
-            // returning null, and the setter throws on null. A missing or empty name falls through
-            // to UpdateDefaultPane.
+            // A missing or empty name, or one that matches no pane, falls through to
+            // UpdateDefaultPane; the setter would throw on null.
             var name = (string)element.Attribute("DefaultPane");
-            if (!string.IsNullOrEmpty(name))
+            var pane = string.IsNullOrEmpty(name) ? null : this.FindPane(name);
+            if (pane != null)
             {
-                this.DefaultPane = this.FindPane(name);
+                this.DefaultPane = pane;
             }
 
             // With no usable stored default, the largest pane outside any slide-in is chosen.

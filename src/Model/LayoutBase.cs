@@ -101,7 +101,7 @@ namespace ElleLix.Visualization.Layout.Model
                 else if (item is IHasParent<MultiContentPane>)
                 {
                     // Elements with no LayoutPane parent can still climb out through a
-                    // MultiContentPane parent.
+                    // MultiContentPane parent; when that is unset too, the walk ends with null.
                     item = (item as IHasParent<MultiContentPane>).Parent;
                 }
                 else
@@ -109,7 +109,7 @@ namespace ElleLix.Visualization.Layout.Model
                     // No further parent can be reached, so no ancestor of type T exists.
                     return null;
                 }
-            } while (!(item is T));
+            } while (item != null && !(item is T));
 
             return item as T;
         }

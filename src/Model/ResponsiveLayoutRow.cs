@@ -166,7 +166,8 @@ namespace ElleLix.Visualization.Layout.Model
         {
             base.SerializeCore(element, references);
 
-            element.Add(new XAttribute("Name", this.Name));
+            // A row without a name, such as one loaded without the attribute, is saved with an empty one.
+            element.Add(new XAttribute("Name", this.Name ?? string.Empty));
             element.Add(new XAttribute("Height", this.Height));
         }
 

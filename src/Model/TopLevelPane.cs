@@ -144,9 +144,9 @@ namespace ElleLix.Visualization.Layout.Model
             }
 
             // Takes over the child's orientation so the promoted grandchildren keep their
-            // arrangement.
+            // arrangement. Size is then the extent across it: the height for columns, the width for rows.
             this.Orientation = child.Orientation;
-            this.Size = this.Orientation == LayoutOrientation.Columns ? this.Width : this.Height;
+            this.Size = this.Orientation == LayoutOrientation.Columns ? this.Height : this.Width;
             this.MaxSize = this.MinSize = this.Size;
 
             // The grandchildren are copied out before the child's list is cleared, or nothing

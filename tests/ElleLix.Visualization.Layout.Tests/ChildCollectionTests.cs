@@ -49,6 +49,20 @@ namespace ElleLix.Visualization.Layout.Tests
             Assert.Null(cleared.Parent);
         }
 
+        [Fact]
+        public void SetItem_MovesParentToNewItem_AndKeepsItWhenTheItemIsTheSame()
+        {
+            var replaced = new Child();
+            var added = new Child();
+            this.children.Add(replaced);
+
+            this.children[0] = added;
+            this.children[0] = added;
+
+            Assert.Null(replaced.Parent);
+            Assert.Same(this.owner, added.Parent);
+        }
+
         private sealed class Owner
         {
         }
