@@ -239,10 +239,7 @@ namespace ElleLix.Visualization.Layout.Model.Parser
                     return null;
                 }
 
-                return leftHandSide.OptionalProductionMatch(
-                    !string.IsNullOrEmpty(rightHandSide.Name)
-                        ? rightHandSide.Name
-                        : rightHandSide.Target);
+                return leftHandSide.OptionalProductionMatch(rightHandSide.Target, rightHandSide.Name);
             }
 
             public static FluentHelper operator +(FluentHelper leftHandSide, OptionalCallbackMatchHelper rightHandSide)
@@ -262,8 +259,7 @@ namespace ElleLix.Visualization.Layout.Model.Parser
                     return null;
                 }
 
-                return leftHandSide.FirstMatched(rightHandSide.Productions.Select(
-                    p => !string.IsNullOrEmpty(p.Name) ? p.Name : p.Target));
+                return leftHandSide.FirstMatched(rightHandSide.Productions);
             }
 
             public static FluentHelper operator +(FluentHelper leftHandSide, ProductionMatchHelper rightHandSide)
@@ -305,9 +301,7 @@ namespace ElleLix.Visualization.Layout.Model.Parser
                     return leftHandSide;
                 }
 
-                // Only Text is used; the literal helper's Name is not passed on, so the match is
-                // unnamed.
-                return leftHandSide.LiteralMatch(rightHandSide.Text);
+                return leftHandSide.LiteralMatch(rightHandSide.Text, rightHandSide.Name);
             }
 
             public static FluentHelper operator +(FluentHelper leftHandSide, System.Text.RegularExpressions.Regex rightHandSide)
@@ -435,9 +429,9 @@ namespace ElleLix.Visualization.Layout.Model.Parser
 
             public FluentHelper OptionalMatch(FluentHelper sub)
             {
-                // A sub-match is kept only if it moved the cursor; failures and zero-length
-                // matches are both dropped, so an optional part never fails the sequence.
-                if (sub != null && this.cursorEnd.Position != sub.cursorEnd.Position)
+                // A sub-match is kept only if it succeeded and moved the cursor; failures and
+                // zero-length matches are both dropped, so an optional part never fails the sequence.
+                if (sub != null && sub.success && this.cursorEnd.Position != sub.cursorEnd.Position)
                 {
                     Append(sub);
                 }
@@ -457,9 +451,12 @@ namespace ElleLix.Visualization.Layout.Model.Parser
 
             public FluentHelper OptionalProductionMatch(string production)
             {
-                // Note the named-or-target choice from the operator is passed as the production to
-                // run.
-                return OptionalMatch(Create(grammar, this.production, cursorEnd) + production);
+                return OptionalProductionMatch(production, string.Empty);
+            }
+
+            public FluentHelper OptionalProductionMatch(string production, string name)
+            {
+                return OptionalMatch(Create(grammar, this.production, cursorEnd).ProductionMatch(production, name));
             }
 
             public FluentHelper FirstMatched(params string[] productions)
@@ -469,15 +466,15 @@ namespace ElleLix.Visualization.Layout.Model.Parser
                     return this;
                 }
 
-                return FirstMatched(productions.ToList());
+                return FirstMatched(productions.Select(p => ProductionMatchHelper.Create(p, string.Empty)));
             }
 
-            public FluentHelper FirstMatched(IEnumerable<string> productions)
+            public FluentHelper FirstMatched(IEnumerable<ProductionMatchHelper> productions)
             {
                 if (productions != null)
                 {
                     var priorAttempts = new List<FluentHelper>();
-                    foreach (string production in productions)
+                    foreach (var production in productions)
                     {
                         var result = Create(grammar, this.production, this.cursorEnd) + production;
                         // Alternatives are tried in order from the same cursor; the first success

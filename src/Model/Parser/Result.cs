@@ -83,12 +83,12 @@ namespace ElleLix.Visualization.Layout.Model.Parser
         }
 
         /// <summary>
-        /// Returns the first direct child with exactly this encoded name, or null. Grandchildren
-        /// are not searched.
+        /// Returns the first result below this one, in preorder, with exactly this encoded name,
+        /// or null.
         /// </summary>
         public IResult this[string encodedName]
         {
-            get { return Children.FirstOrDefault(x => x.EncodedName == encodedName); }
+            get { return Children.Select(x => x.EncodedName == encodedName ? x : x[encodedName]).FirstOrDefault(x => x != null); }
         }
 
         /// <summary>
@@ -190,9 +190,12 @@ namespace ElleLix.Visualization.Layout.Model.Parser
             // The error is placed where the failed sub-result stopped, falling back to an empty
             // cursor when none is given.
             var result = Result.Error(error, failed != null ? failed.End : null);
-            // The failed result is kept as a child, even when it is null, so callers can follow
-            // the chain of errors down to the innermost failure.
-            result.results.Add(failed);
+            // The failed result is kept as a child, so callers can follow the chain of errors
+            // down to the innermost failure.
+            if (failed != null)
+            {
+                result.results.Add(failed);
+            }
 
             return result;
         }
