@@ -272,6 +272,8 @@ namespace ElleLix.Visualization.Layout.View
             Loaded -= OnLoaded;
             Unloaded += OnUnloaded;
             AttachEvents();
+            // Auto-pan stopped at unload resumes.
+            OnAutoPanChanged();
         }
 
         private void OnUnloaded(object sender, RoutedEventArgs e)
@@ -279,6 +281,7 @@ namespace ElleLix.Visualization.Layout.View
             Unloaded -= OnUnloaded;
             Loaded += OnLoaded;
             DetachEvents();
+            autoPanTimer.Stop();
         }
 
         private void AttachEvents()
@@ -345,7 +348,9 @@ namespace ElleLix.Visualization.Layout.View
                 else
                 {
                     // The viewer is not loaded yet, so wiring is deferred to OnLoaded, which
-                    // detaches itself after its first successful run.
+                    // detaches itself after its first successful run. It is removed first so that
+                    // it is subscribed once however often the viewport changes.
+                    Loaded -= OnLoaded;
                     Loaded += OnLoaded;
                 }
 
@@ -490,8 +495,9 @@ namespace ElleLix.Visualization.Layout.View
                 return;
             }
 
-            // calculate the zoom factor by scaling the normal factor by the number of mousewheel notches
-            var factor = Math.Pow(e.Delta > 0 ? 1.1 : 1 / 1.1, Math.Abs(e.Delta / 120));
+            // calculate the zoom factor by scaling the normal factor by the number of mousewheel notches;
+            // a smooth wheel or touchpad sends parts of a notch, which count as such
+            var factor = Math.Pow(e.Delta > 0 ? 1.1 : 1 / 1.1, Math.Abs(e.Delta / 120D));
             var zoom = Viewport.ZoomLevel * factor;
             // Crossing 100% in either direction snaps the zoom to exactly 1. For example, 1.05 /
             // 1.1 becomes 1 instead of about 0.955.

@@ -503,7 +503,9 @@ namespace ElleLix.Visualization.Layout.View
             Thumb.Arrange(new Rect(0, offset, arrangeSize.Width, thumbHeight));
 
             ThumbCenterOffset = offset + thumbHeight * 0.5;
-            ThumbRelativePosition = offset / (LowerTrackLength + UpperTrackLength);
+            // The offset runs from the top, the maximum, so it is turned round to give 0 at the
+            // minimum and 1 at the maximum.
+            ThumbRelativePosition = 1 - offset / (LowerTrackLength + UpperTrackLength);
 
             return arrangeSize;
         }
