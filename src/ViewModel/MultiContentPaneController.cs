@@ -253,9 +253,11 @@ namespace ElleLix.Visualization.Layout.ViewModel
          while (items.Count != 0)
          {
             // Removes from the end without activating neighbours, so the selection is not moved
-            // through every tab while clearing.
-            RemoveItemInternal(items[items.Count - 1], true);
+            // through every tab while clearing; it is cleared once all tabs are gone.
+            RemoveItemInternal(items[items.Count - 1], false);
          }
+
+         SelectedItem = null;
 
          RaiseItemsChanged();
       }
@@ -316,8 +318,8 @@ namespace ElleLix.Visualization.Layout.ViewModel
             }
          }
 
-         // Throws if the pane has no items, since items[0] is read without a check.
-         if (!ReferenceEquals(SelectedItem, items[0]))
+         // A pane with no items keeps its selection.
+         if (items.Count != 0 && !ReferenceEquals(SelectedItem, items[0]))
          {
             SelectedItem = items[0];
          }

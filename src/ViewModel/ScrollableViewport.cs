@@ -1185,13 +1185,14 @@ namespace ElleLix.Visualization.Layout.ViewModel
 
             this.CalculateScrollExtents();
 
-            Point position = new Point();
+            // An axis whose edges are adjusted for below starts from the current position.
+            Point position = new Point(this.Viewport.X, this.Viewport.Y);
 
             // make adjustments to viewport origin to account for translation caused by the change in the canvas.
             if (this.HorizontalScrollRequired)
             {
                 // The origin is only shifted when the far edge also moved. Otherwise position.X
-                // stays 0 and SetPosition clamps it.
+                // stays where it was and SetPosition clamps it.
                 if (scrollableExtents.Right != this.extents.Right)
                 {
                     position.X = this.Viewport.X + this.extents.Left - scrollableExtents.Left;

@@ -325,6 +325,10 @@ namespace ElleLix.Visualization.Layout.ViewModel
                   }
                case PaneDisplayMode.Stretch:
                   {
+                     if ((ActualPaneSize.Width == 0.0) || (ActualPaneSize.Height == 0.0))
+                     {
+                        return;
+                     }
                      // Each axis is scaled separately to fill the pane. The reported zoom level is
                      // the mean of the two axes, e.g. 2 and 1.5 give 1.75.
                      Content.PanZoom.ZoomFactor = new Size(ActualPaneSize.Width * zoomLevel / Content.ContentSize.Width, ActualPaneSize.Height * zoomLevel / Content.ContentSize.Height);
