@@ -223,9 +223,9 @@ namespace ElleLix.Visualization.Layout.Model
          {
             IList<string> parts = new List<string>();
 
-            // Walks out through host panes until a pane has no layout or no host; a pane inside a tab also adds the tab's item name and
-            // then continues from the multi-content pane, giving names like
-            // "Outer.Multi.Item1.Inner".
+            // Walks out through host panes until a pane has no layout or no host; a pane inside a
+            // tab also adds the tab's item name and then continues from the multi-content pane,
+            // giving names like "Outer.Multi.Item1.Inner".
             for (ContentPaneBase pane = this; pane != null; pane = pane.Layout?.HostPane)
             {
                MultiContentItem item = pane.Parent as MultiContentItem;

@@ -144,7 +144,8 @@ namespace ElleLix.Visualization.Layout.Model
             }
 
             // Takes over the child's orientation so the promoted grandchildren keep their
-            // arrangement. Size is then the extent across it: the height for columns, the width for rows.
+            // arrangement. Size is then the extent across it: the height for columns, the width
+            // for rows.
             this.Orientation = child.Orientation;
             this.Size = this.Orientation == LayoutOrientation.Columns ? this.Height : this.Width;
             this.MaxSize = this.MinSize = this.Size;
