@@ -224,7 +224,7 @@ namespace ElleLix.Visualization.Layout.Model
             int thickness = (int)element.Attribute("Thickness");
             if (thickness == 0)
             {
-                Thickness = 1;
+                Thickness = DefaultThickness;
                 IsVisible = false;
             }
             else

@@ -493,7 +493,7 @@ namespace ElleLix.Visualization.Layout.Model
                 ThrowHelper.ThrowInvalidOperation("Layout already has a slide-in pane on the specified edge");
             }
 
-            if (this.PaneCount >= 50)
+            if (this.PaneCount >= MaxPaneCount)
             {
                 ThrowHelper.ThrowInvalidOperation("Maximum number of panes reached");
             }
@@ -1141,20 +1141,20 @@ namespace ElleLix.Visualization.Layout.Model
 
                 // Left and right slide-ins keep their share of the layout width, rounded up.
                 // Example: 300 of 1920 resized to 960 gives ceil(300 / 1920 * 960) = 150. The
-                // result is capped at newSize - 16 and floored at MinDimension, so a slide-in
-                // never covers the whole width and never falls below 10.
+                // result is capped at newSize - MaxSizeMargin and floored at MinDimension, so a
+                // slide-in never covers the whole width and never falls below 10.
                 if (this.LeftSlideInPane != null)
                 {
                     // `oldSize` is the size of the layout container in pixels before the update
                     // `newSize` is the size of the layout container in pixels after the update
-                    int newp = (int)Math.Ceiling((double)this.LeftSlideInPane.Width / oldSize * newSize);
-                    this.LeftSlideInPane.WidthInternal = Math.Max(Math.Min(newp, (newSize - 16)), Layout.MinDimension);
+                    int newWidth = (int)Math.Ceiling((double)this.LeftSlideInPane.Width / oldSize * newSize);
+                    this.LeftSlideInPane.WidthInternal = Math.Max(Math.Min(newWidth, (newSize - SlideInPane.MaxSizeMargin)), Layout.MinDimension);
                 }
 
                 if (this.RightSlideInPane != null)
                 {
-                    int newp = (int)Math.Ceiling((double)this.RightSlideInPane.Width / oldSize * newSize);
-                    this.RightSlideInPane.WidthInternal = Math.Max(Math.Min(newp, (newSize - 16)), Layout.MinDimension);
+                    int newWidth = (int)Math.Ceiling((double)this.RightSlideInPane.Width / oldSize * newSize);
+                    this.RightSlideInPane.WidthInternal = Math.Max(Math.Min(newWidth, (newSize - SlideInPane.MaxSizeMargin)), Layout.MinDimension);
                 }
             }
             else
@@ -1170,17 +1170,18 @@ namespace ElleLix.Visualization.Layout.Model
                 }
 
                 // Same proportional rule as the side panes, applied to height. Example: 200 of
-                // 1080 resized to 540 gives 100, capped at newSize - 16 and floored at 10.
+                // 1080 resized to 540 gives 100, capped at newSize - MaxSizeMargin and floored at
+                // MinDimension.
                 if (this.TopSlideInPane != null)
                 {
-                    int newp = (int)Math.Ceiling((double)this.TopSlideInPane.Height / oldSize * newSize);
-                    this.TopSlideInPane.HeightInternal = Math.Max(Math.Min(newp, (newSize - 16)), Layout.MinDimension);
+                    int newHeight = (int)Math.Ceiling((double)this.TopSlideInPane.Height / oldSize * newSize);
+                    this.TopSlideInPane.HeightInternal = Math.Max(Math.Min(newHeight, (newSize - SlideInPane.MaxSizeMargin)), Layout.MinDimension);
                 }
 
                 if (this.BottomSlideInPane != null)
                 {
-                    int newp = (int)Math.Ceiling((double)this.BottomSlideInPane.Height / oldSize * newSize);
-                    this.BottomSlideInPane.HeightInternal = Math.Max(Math.Min(newp, (newSize - 16)), Layout.MinDimension);
+                    int newHeight = (int)Math.Ceiling((double)this.BottomSlideInPane.Height / oldSize * newSize);
+                    this.BottomSlideInPane.HeightInternal = Math.Max(Math.Min(newHeight, (newSize - SlideInPane.MaxSizeMargin)), Layout.MinDimension);
                 }
             }
         }

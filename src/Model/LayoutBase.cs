@@ -186,7 +186,7 @@ namespace ElleLix.Visualization.Layout.Model
             // The copy goes through XML, so only what SerializeCore writes survives; the view,
             // parent and SizeScaling are not copied. Version 6 selects the integer-size reading
             // path in PaneBase.
-            clone.Deserialize(this.Serialize(null), 6, null);
+            clone.Deserialize(this.Serialize(null), Layout.CurrentVersion, null);
 
             return clone;
         }

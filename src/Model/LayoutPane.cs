@@ -546,9 +546,9 @@ namespace ElleLix.Visualization.Layout.Model
 			// If this is an empty side-bar, reset size type and minimum so that it would be drawn the same as when empty.
 			if (!Panes.Any(p => p is ContentPaneBase))
 			{
-				// 2 is the minimum used for an empty side bar; it makes an empty layout look the
-				// same as one that has always been empty.
-				MinSize = 2;
+				// DefaultMinPaneSize is the minimum used for an empty side bar; it makes an empty
+				// layout look the same as one that has always been empty.
+				MinSize = DefaultMinPaneSize;
 				SizeType = PaneSizeType.Variable;
 			}
 		}

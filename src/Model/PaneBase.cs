@@ -793,7 +793,7 @@ namespace ElleLix.Visualization.Layout.Model
                 Orientation = parent.Parent.Orientation,
 
                 // top-level splits can be as small as 2 pixels
-                MinSize = parent.Parent.IsTopLevel ? 2 : parent.Parent.MinSize
+                MinSize = parent.Parent.IsTopLevel ? DefaultMinPaneSize : parent.Parent.MinSize
             };
 
             var size = 0;

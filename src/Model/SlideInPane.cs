@@ -48,13 +48,13 @@ namespace ElleLix.Visualization.Layout.Model
             {
                 // Starts at a quarter of the layout width, rounded up, and never below 10; for
                 // example a layout width of 1000 gives 250 and a width of 30 gives 10.
-                this.Width = Math.Max((int)Math.Ceiling(this.Layout.Width / 4D), 10);
+                this.Width = Math.Max((int)Math.Ceiling(this.Layout.Width / 4D), Model.Layout.MinDimension);
             }
             else
             {
                 // Starts at a quarter of the layout height, rounded up, and never below 10; for
                 // example a layout height of 1002 gives 251.
-                this.Height = Math.Max((int)Math.Ceiling(this.Layout.Height / 4D), 10);
+                this.Height = Math.Max((int)Math.Ceiling(this.Layout.Height / 4D), Model.Layout.MinDimension);
             }
 
             this.Orientation = LayoutOrientation.Rows;
@@ -106,7 +106,7 @@ namespace ElleLix.Visualization.Layout.Model
 
                 // Value is in scaled units; dividing by SizeScaling checks the unscaled width is
                 // at least 10, so with a scaling of 2 anything below 20 throws.
-                ThrowHelper.ThrowIfArgumentOutOfRange(value / SizeScaling < 10.0, "value");
+                ThrowHelper.ThrowIfArgumentOutOfRange(value / SizeScaling < Model.Layout.MinDimension, "value");
                 // Leaves at least MaxSizeMargin unscaled units for the rest of the layout; with a
                 // layout width of 800 and scaling 1 the limit is 784.
                 ThrowHelper.ThrowIfArgumentOutOfRange(value > ((this.Layout.Width - MaxSizeMargin) * SizeScaling), "value");
@@ -148,7 +148,7 @@ namespace ElleLix.Visualization.Layout.Model
                 }
 
                 // Same lower bound as Width: the unscaled height must be at least 10.
-                ThrowHelper.ThrowIfArgumentOutOfRange(value / SizeScaling < 10.0, "value");
+                ThrowHelper.ThrowIfArgumentOutOfRange(value / SizeScaling < Model.Layout.MinDimension, "value");
                 // Same margin rule as Width; with a layout height of 600 and scaling 1 the limit
                 // is 584.
                 ThrowHelper.ThrowIfArgumentOutOfRange(value > ((this.Layout.Height - MaxSizeMargin) * SizeScaling), "value");

@@ -55,7 +55,7 @@ namespace ElleLix.Visualization.Layout.Model
                 else
                 {
                     // Split before this pane to create a free floating pane
-                    this.SplitReplacePane(splitPane, newPane, insertBefore, divider, 2, Model.LayoutPane.DefaultMaxPaneSize);
+                    this.SplitReplacePane(splitPane, newPane, insertBefore, divider, DefaultMinPaneSize, Model.LayoutPane.DefaultMaxPaneSize);
                     // The new pane gets what is left of this pane's size after the split pane and
                     // the divider; for example 400 - 150 - 4 gives 246.
                     newPane.Size = this.Size - splitPane.Size - divider.Thickness;
