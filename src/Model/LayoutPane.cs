@@ -515,7 +515,7 @@ namespace ElleLix.Visualization.Layout.Model
 
 				if (updateChildSizes)
 				{
-					((LayoutPane)child).IncreaseSize(Orientation, parent.Size - ((LayoutPane)child).Size);
+					child.IncreaseSize(Orientation, parent.Size - child.Size);
 				}
 
 				((LayoutPane)child).Children.Clear();

@@ -704,7 +704,7 @@ namespace ElleLix.Visualization.Layout.Model
                 // it is unreliable to use the sum of size scalings as size total, so needs to overwrite corresponding panes
                 // if there are rounding differences
                 var slideInLayout = this as SlideInPane;
-                (slideInLayout ?? this.Parent as LayoutPane).UpdatePanesForRounding();
+                (slideInLayout ?? this.Parent).UpdatePanesForRounding();
             }
         }
 

@@ -173,8 +173,7 @@ namespace ElleLix.Visualization.Layout.Model
             {
                 // Only direct children are checked; panes nested deeper in the tree are not looked
                 // at.
-                var result = this.Children.OfType<ContentPaneBase>().Where(pane => pane.Background.A == 0);
-                return result != null && result.Count() > 0;
+                return this.Children.OfType<ContentPaneBase>().Any(pane => pane.Background.A == 0);
             }
         }
 

@@ -182,7 +182,7 @@ namespace ElleLix.Visualization.Layout.View
 			Divider divider = ( Divider ) pane.Children[ index ];
 			Style style = new Style( cellType )
 			{
-				Setters = { new Setter( property, new GridLength( ( double ) divider.Thickness, GridUnitType.Pixel ) ) }
+				Setters = { new Setter( property, new GridLength( divider.Thickness, GridUnitType.Pixel ) ) }
 			};
 
 			MultiBinding multiBinding = new MultiBinding { Converter = new LogicalAndConverter() };
