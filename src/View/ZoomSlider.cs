@@ -198,8 +198,8 @@ namespace ElleLix.Visualization.Layout.View
 			ZoomSlider slider = sender as ZoomSlider;
 			if (slider != null)
 			{
-				// Decrease uses SmallChange exactly at Median while Increase uses LargeChange
-				// there, so stepping up from Median and back down does not land on Median again.
+				// Each command steps by the change of the section it moves into: at Median,
+				// Decrease uses SmallChange and Increase uses LargeChange.
 				slider.UpdateValue(slider.Value - ((slider.Value > slider.Median) ? slider.LargeChange : slider.SmallChange));
 			}
 		}

@@ -186,9 +186,9 @@ namespace ElleLix.Visualization.Layout.ViewModel
             }
         }
 
-        /// <summary> Gets the RenderTransform to convert content coordinates to window coordinates. </summary>
+        /// <summary> Gets the RenderTransform to convert window coordinates to content coordinates. </summary>
         /// <value>
-        /// The transform to window.
+        /// The transform to content.
         /// </value>
         public Transform TransformToContent
         {
@@ -905,7 +905,7 @@ namespace ElleLix.Visualization.Layout.ViewModel
             // center.
             if ((position == null) || !this.WorkspaceBounds.Contains(position.Value))
             {
-                // zoom to the center of the current viewport
+                // zoom to the center of the workspace
                 position = this.WorkspaceBounds.TopLeft + ((Vector)this.WorkspaceBounds.Size / 2);
             }
 
@@ -1047,7 +1047,7 @@ namespace ElleLix.Visualization.Layout.ViewModel
         /// </returns>
         private double ZoomIncrementAsZoomAbsolute(int increment)
         {
-            // Steps go through multiples of 20 %. For example, from 130 % in gives 100 + 20 = 120
+            // Steps go through multiples of 20 %. For example, from 130 % in gives 120 + 20 = 140
             // %; out gives 120 %, because the remainder is dropped instead of stepping a full 20
             // further down. From 120 % out gives 100 %.
             int zoomPercent = (int)Math.Round(this.ZoomLevel * 100);
@@ -1308,7 +1308,7 @@ namespace ElleLix.Visualization.Layout.ViewModel
                 return;
             }
 
-            // can scroll backwards if part of viewport is hanging off the bottom
+            // can scroll backwards if part of viewport is hanging off the top
             this.ScrollTop = Math.Min(currentWorkspace.Top, this.Viewport.Top);
 
             // can scroll forwards if viewport bottom edge is beyond the workspace. Can scroll backwards
