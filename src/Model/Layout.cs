@@ -163,18 +163,18 @@ namespace ElleLix.Visualization.Layout.Model
                 // TitleDisplay follows only the current default pane's content.
                 if (this.defaultPane != value)
                 {
-                    var contentPane = this.GetDefaultPaneController();
-                    if (contentPane != null)
+                    var controller = this.GetDefaultPaneController();
+                    if (controller != null)
                     {
-                        contentPane.PropertyChanged -= this.OnContentPaneControllerPropertyChanged;
+                        controller.PropertyChanged -= this.OnContentPaneControllerPropertyChanged;
                     }
 
                     this.defaultPane = value;
 
-                    contentPane = this.GetDefaultPaneController();
-                    if (contentPane != null)
+                    controller = this.GetDefaultPaneController();
+                    if (controller != null)
                     {
-                        contentPane.PropertyChanged += this.OnContentPaneControllerPropertyChanged;
+                        controller.PropertyChanged += this.OnContentPaneControllerPropertyChanged;
                     }
 
                     this.RaisePropertyChanged("DefaultPane");
@@ -1104,13 +1104,13 @@ namespace ElleLix.Visualization.Layout.Model
 
         private string GetDefaultPaneContentTitle()
         {
-            var contentPane = this.GetDefaultPaneController();
-            if (contentPane == null)
+            var controller = this.GetDefaultPaneController();
+            if (controller == null)
             {
                 return string.Empty;
             }
 
-            return contentPane.ContentDisplayName;
+            return controller.ContentDisplayName;
         }
 
         private void UpdateDimension(LayoutOrientation orientation, int oldSize, int newSize)

@@ -197,31 +197,31 @@ namespace ElleLix.Visualization.Layout.Model
 			{
 				// Shrinking runs in three passes: variable panes down to their effective minimum,
 				// then fixed panes, then every pane down to its absolute minimum.
-				bool HasDecreased;
+				bool hasDecreased;
 
 				// First, decrease the size of all variable-sized panes that aren't already at their minimum size.
 				while (delta > 0)
 				{
 					// DecreasePanes returns false when no pane qualifies, which ends a pass even
 					// if some delta is left.
-					HasDecreased = DecreasePanes(ref delta, p => p.SizeType == PaneSizeType.Variable && p.Size != p.GetEffectiveMin(Orientation), true, false);
-					if (!HasDecreased)
+					hasDecreased = DecreasePanes(ref delta, p => p.SizeType == PaneSizeType.Variable && p.Size != p.GetEffectiveMin(Orientation), true, false);
+					if (!hasDecreased)
 						break;
 				}
 
 				// Second, if we still need to decrease the size more, do the same to fixed-size panes.
 				while (delta > 0)
 				{
-					HasDecreased = DecreasePanes(ref delta, p => p.SizeType == PaneSizeType.Fixed && p.Size != p.GetEffectiveMin(Orientation), false, false);
-					if (!HasDecreased)
+					hasDecreased = DecreasePanes(ref delta, p => p.SizeType == PaneSizeType.Fixed && p.Size != p.GetEffectiveMin(Orientation), false, false);
+					if (!hasDecreased)
 						break;
 				}
 
 				// Finally, if we still need to decrease the size, do it over the absolute minimum value.
 				while (delta > 0)
 				{
-					HasDecreased = DecreasePanes(ref delta, p => p.Size != p.AbsoluteMin, true, true);
-					if (!HasDecreased)
+					hasDecreased = DecreasePanes(ref delta, p => p.Size != p.AbsoluteMin, true, true);
+					if (!hasDecreased)
 						break;
 				}
 			}
@@ -505,7 +505,7 @@ namespace ElleLix.Visualization.Layout.Model
 			PaneBase child = (PaneBase)Children[0];
 
 			// Remove this layout from parent
-			var key = Parent.Children.IndexOf(this);
+			var index = Parent.Children.IndexOf(this);
 
 			if (child is LayoutPane)
 			{
@@ -520,17 +520,17 @@ namespace ElleLix.Visualization.Layout.Model
 
 				((LayoutPane)child).Children.Clear();
 				Children.Remove(child);
-				Parent.Children.RemoveAt(key);
+				Parent.Children.RemoveAt(index);
 				foreach (LayoutBase c in nestedChildren)
 				{
-					parent.Children.Insert(key++, c);
+					parent.Children.Insert(index++, c);
 				}
 			}
 			else
 			{
 				// Replace with child
 				Children.Remove(child);
-				Parent.Children[key] = child;
+				Parent.Children[index] = child;
 
 				child.Size = this.Size;
 				child.MinSize = MinSize;
@@ -556,7 +556,7 @@ namespace ElleLix.Visualization.Layout.Model
 		protected void SplitReplacePane(PaneBase splitPane, ContentPane newPane, bool insertBefore, Divider divider, int minSize, int maxSize)
 		{
 			// Create a new layout container pane for both panes
-			int key = Children.IndexOf(splitPane);
+			int index = Children.IndexOf(splitPane);
 			var newLayout = new LayoutPane
 							{
 								Orientation = splitPane.Parent.Orientation == LayoutOrientation.Columns ? LayoutOrientation.Rows : LayoutOrientation.Columns,
@@ -573,7 +573,7 @@ namespace ElleLix.Visualization.Layout.Model
 			newPane.SizeType = splitPane.Parent.SizeType;
 
 			// Insert sub-layout in place of the split pane
-			Children[key] = newLayout;
+			Children[index] = newLayout;
 			if (insertBefore)
 			{
 				newLayout.Children.Add(newPane);

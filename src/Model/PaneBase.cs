@@ -923,16 +923,16 @@ namespace ElleLix.Visualization.Layout.Model
         private void AdjustSize(int newSize, PaneBase otherPane)
         {
             var delta = newSize - this.Size;
-            int current;
+            int effectiveMin;
             if (delta > 0)
             {
                 // Get the smallest the pane can become
-                current = otherPane.GetEffectiveMin(this.Parent.Orientation, false);
+                effectiveMin = otherPane.GetEffectiveMin(this.Parent.Orientation, false);
 
                 // If the delta moves us below our effective min, clamp delta.
-                if (otherPane.Size - delta < current)
+                if (otherPane.Size - delta < effectiveMin)
                 {
-                    delta = otherPane.Size - current;
+                    delta = otherPane.Size - effectiveMin;
                 }
 
                 // Shrink the neighbor by the delta and expand this pane by the delta, stealing from the neighbor.
@@ -943,12 +943,12 @@ namespace ElleLix.Visualization.Layout.Model
             {
                 // Make it positive before checking against the min
                 delta = Math.Abs(delta);
-                current = this.GetEffectiveMin(this.Parent.Orientation, false);
+                effectiveMin = this.GetEffectiveMin(this.Parent.Orientation, false);
 
                 // Same as above but on the pane we are resizing side.
-                if (this.Size - delta < current)
+                if (this.Size - delta < effectiveMin)
                 {
-                    delta = this.Size - current;
+                    delta = this.Size - effectiveMin;
                 }
 
                 // Shrink this pane by the delta and increase the neighbor's size.

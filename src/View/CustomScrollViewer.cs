@@ -9,8 +9,8 @@ namespace ElleLix.Visualization.Layout.View
         public CustomScrollViewer()
         {
             // Add page up & page down commands
-            CommandBindings.Add(new CommandBinding(ComponentCommands.ScrollPageDown, OnExecuteScrollComand));
-            CommandBindings.Add(new CommandBinding(ComponentCommands.ScrollPageUp, OnExecuteScrollComand));
+            CommandBindings.Add(new CommandBinding(ComponentCommands.ScrollPageDown, OnExecuteScrollCommand));
+            CommandBindings.Add(new CommandBinding(ComponentCommands.ScrollPageUp, OnExecuteScrollCommand));
 
             Loaded += CustomScrollViewer_Loaded;
         }
@@ -57,7 +57,7 @@ namespace ElleLix.Visualization.Layout.View
             // Suppress keyboard scrolling.
         }
 
-        private static void OnExecuteScrollComand(object sender, ExecutedRoutedEventArgs e)
+        private static void OnExecuteScrollCommand(object sender, ExecutedRoutedEventArgs e)
         {
             // Suppress scrolling by space key and page up/page down.
         }

@@ -266,11 +266,11 @@ namespace ElleLix.Visualization.Layout.ViewModel
       {
          if (SelectedItem != null)
          {
-            ContentPane item = GetItemPane(SelectedItem);
+            ContentPane itemPane = GetItemPane(SelectedItem);
 
-            if (item != null)
+            if (itemPane != null)
             {
-               item.Controller.FocusContent();
+               itemPane.Controller.FocusContent();
             }
          }
       }
@@ -341,7 +341,7 @@ namespace ElleLix.Visualization.Layout.ViewModel
 
       #endregion
 
-      #region privare methods
+      #region private methods
 
       private static ContentPane GetItemPane(MultiContentItem item)
       {
@@ -453,11 +453,11 @@ namespace ElleLix.Visualization.Layout.ViewModel
 
             if (pane != null)
             {
-               ISingleContentPaneController itmController = pane.Controller as ISingleContentPaneController;
+               ISingleContentPaneController itemController = pane.Controller as ISingleContentPaneController;
 
-               if (itmController != null && itmController.ContainsContentId(contentNameId))
+               if (itemController != null && itemController.ContainsContentId(contentNameId))
                {
-                  return itmController.Content;
+                  return itemController.Content;
                }
             }
          }
@@ -474,8 +474,8 @@ namespace ElleLix.Visualization.Layout.ViewModel
                ContentPane pane = GetItemPane(item);
                if (pane != null)
                {
-                  var contpaneContent = ((ISingleContentPaneController)pane.Controller)?.Content;
-                  if (paneContent == contpaneContent)
+                  var itemContent = ((ISingleContentPaneController)pane.Controller)?.Content;
+                  if (paneContent == itemContent)
                   {
                      return i;
                   }

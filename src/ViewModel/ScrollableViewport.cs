@@ -70,7 +70,7 @@ namespace ElleLix.Visualization.Layout.ViewModel
         /// <summary>
         /// The content level zoom factor
         /// </summary>
-        private Size contentZoomLevel = new Size(1.0, 1.0);
+        private Size contentLevelZoomFactor = new Size(1.0, 1.0);
 
         /// <summary>
         /// Used to keep track if this is the first time the window size has been set. Used to automatically adjust the content to fit the window at initial startup.
@@ -386,21 +386,21 @@ namespace ElleLix.Visualization.Layout.ViewModel
         }
 
         /// <summary>
-        /// Gets the zoom level.
+        /// Gets or sets the content level zoom factor.
         /// </summary>
         /// <value>
-        /// The zoom level.
+        /// The content level zoom factor.
         /// </value>
         public Size ContentLevelZoomFactor
         {
             get
             {
-                return this.contentZoomLevel;
+                return this.contentLevelZoomFactor;
             }
 
             set
             {
-                this.contentZoomLevel = value;
+                this.contentLevelZoomFactor = value;
                 this.RaisePropertyChanged("ZoomCenterX", "ZoomCenterY");
             }
         }
@@ -1179,7 +1179,7 @@ namespace ElleLix.Visualization.Layout.ViewModel
         {
             // The old extents are kept so that a shift of the content's left or top edge can be
             // carried over to the viewport origin.
-            var scrollableExtents = this.extents;
+            var oldExtents = this.extents;
             this.extents = this.ScrollInfo.ScrollableExtents;
             this.margin = this.ScrollInfo.Margin;
 
@@ -1193,9 +1193,9 @@ namespace ElleLix.Visualization.Layout.ViewModel
             {
                 // The origin is only shifted when the far edge also moved. Otherwise position.X
                 // stays where it was and SetPosition clamps it.
-                if (scrollableExtents.Right != this.extents.Right)
+                if (oldExtents.Right != this.extents.Right)
                 {
-                    position.X = this.Viewport.X + this.extents.Left - scrollableExtents.Left;
+                    position.X = this.Viewport.X + this.extents.Left - oldExtents.Left;
                 }
             }
             else
@@ -1205,9 +1205,9 @@ namespace ElleLix.Visualization.Layout.ViewModel
 
             if (this.VerticalScrollRequired)
             {
-                if (scrollableExtents.Bottom != this.extents.Bottom)
+                if (oldExtents.Bottom != this.extents.Bottom)
                 {
-                    position.Y = this.Viewport.Y + this.extents.Top - scrollableExtents.Top;
+                    position.Y = this.Viewport.Y + this.extents.Top - oldExtents.Top;
                 }
             }
             else

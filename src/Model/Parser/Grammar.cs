@@ -474,9 +474,9 @@ namespace ElleLix.Visualization.Layout.Model.Parser
                 if (productions != null)
                 {
                     var priorAttempts = new List<FluentHelper>();
-                    foreach (var production in productions)
+                    foreach (var alternative in productions)
                     {
-                        var result = Create(grammar, this.production, this.cursorEnd) + production;
+                        var result = Create(grammar, this.production, this.cursorEnd) + alternative;
                         // Alternatives are tried in order from the same cursor; the first success
                         // wins and later ones are never tried.
                         if (result.Result != null && !result.Result.IsError)
